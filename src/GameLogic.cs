@@ -224,6 +224,17 @@ public class GameLogic : MonoBehaviour
 
     private void ResetPlayerPositions()
     {
+        for(int i = 0; i < homePlayers.Length; i++)
+        {
+            homePlayers[i].position = homeStartPos[i];
+            homePlayers[i].velocity = Vector3.zero;
+        }
+
+        for(int i = 0; i < awayPlayers.Length; i++)
+        {
+            awayPlayers[i].position = awayStartPos[i];
+            awayPlayers[i].velocity = Vector3.zero;
+        }
     }
 
     private void UpdatePenaltyTime(bool forceUpdate)
@@ -539,7 +550,11 @@ public class GameLogic : MonoBehaviour
 
     void Puck_OnPuckOverRink ()
     {
-        m_Puck_OnPuckOverRinkPending = true;
+        // Like a goal, it only counts while play is on: after the horn it would restart play.
+        if(state == GameState.GameOn)
+        {
+            m_Puck_OnPuckOverRinkPending = true;
+        }
     }
 
     private void AdManager_OnRewardVideoCompleted(int id)
@@ -964,7 +979,7 @@ public class GameLogic : MonoBehaviour
     private void PuckStart()
     {
         // Start is called whether or not the puck is active.
-        if(puck.gameObject.activeSelf)
+        if(!puck.gameObject.activeSelf)
         {
             puck.gameObject.SetActive(true);
         }
@@ -1252,7 +1267,7 @@ public class GameLogic : MonoBehaviour
                 }
                 asMusic.clip =  acGame;
                 asMusic.Play();
-                menuSnapshot.TransitionTo(m_TransitionIn);
+                gameSnapshot.TransitionTo(m_TransitionIn);
             }
         }
     }
