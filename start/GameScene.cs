@@ -86,7 +86,7 @@ public class GameScene
         m_Dialogs.Add(game.penaltyDlg.gameObject);
 
         foreach(GameObject go in m_Dialogs.Concat(new[] { menu.goMainMenu, game.gameGoPanel.gameObject, game.m_ScoreBoard.gameObject, game.goGameMenu, game.goRefereeButton,
-            game.goSponsorPanel, game.goHomeGoalLight, game.goAwayGoalLight, game.goPenaltyHomeParticle, game.goPenaltyAwayParticle, game.goDefeatAdBtn }))
+            game.goSponsorPanel, game.goHomeGoalLight, game.goAwayGoalLight, game.goPenaltyHomeParticle, game.goPenaltyAwayParticle, game.goDefeatAdBtn, game.penaltyDlg.goNoPenaltyButton }))
         {
             go.SetActive(false);
         }
@@ -105,6 +105,12 @@ public class GameScene
         Button("Continue", menu.goVictoryDlg, n => game.GameQuit());
         Button("Continue", menu.goDefeatDlg, n => game.GameQuit());
         Button("AddTime", menu.goDefeatDlg, n => game.AddMoreTimeRewardButton(), game.goDefeatAdBtn);
+        Button("Accept", game.penaltyDlg.gameObject, n => game.penaltyDlg.AcceptButton());
+        Button("NoPenalty", game.penaltyDlg.gameObject, n => game.PenaltyYesWithAdButton(), game.penaltyDlg.goNoPenaltyButton);
+        Button("Yes", menu.goLikeGameDlg, n => game.LikeGameYes());
+        Button("No", menu.goLikeGameDlg, n => game.LikeGameNo());
+        Button("Rate", menu.goRateGamePanel, n => game.RateGame());
+        Button("Later", menu.goRateGamePanel, n => game.RateGameLater());
     }
 
     //-----------------------------------------------------------
@@ -212,8 +218,8 @@ public class GameScene
             return;
         }
 
-        //a dialog's buttons close it, as the scene wires them
-        if(m_Dialogs.Contains(found.panel))
+        //a dialog's buttons close it, as the scene wires them; the penalty dialog closes itself
+        if(m_Dialogs.Contains(found.panel) && found.panel != game.penaltyDlg.gameObject)
         {
             found.panel.SetActive(false);
         }
