@@ -17,6 +17,7 @@ public class MenuManager : MonoBehaviour
     public GameObject   goLikeGameDlg;
     public GameObject   goRateGamePanel;
     public PenaltyDlg   penaltyDlg;
+    public LeagueManager leagueManager;
 
     private GameObject  m_OpenDlg;
 
@@ -40,9 +41,15 @@ public class MenuManager : MonoBehaviour
     public void OpenOverTimeDlg()       { OpenDialog(goOverTimeDlg); }
     public void OpenPenaltyDlg()        { OpenDialog(penaltyDlg.gameObject); }
     public void OpenCreateLeagueDlg()   { OpenDialog(goCreateLeagueDlg); }
-    public void OpenLeagueDlg()         { OpenDialog(goLeagueDlg); }
     public void OpenLikeGameDlg()       { OpenDialog(goLikeGameDlg); }
     public void OpenRateGamePanel()     { OpenDialog(goRateGamePanel); }
+
+    //-----------------------------------------------------------
+    public void OpenLeagueDlg()
+    {
+        leagueManager.UpdateLeagueDlg();
+        OpenDialog(goLeagueDlg);
+    }
 
     //-----------------------------------------------------------
     public bool CheckAndCloseDialogs(bool mainMenu)

@@ -97,6 +97,10 @@ public class GameScene
         Button("Team", menu.goQuickMatchDlg, n => game.PlayQuickMatch(n));
         Button("Back", menu.goQuickMatchDlg, n => { });
         Button("Back", menu.goSettingsDlg, n => game.SettingsExit());
+        Button("Team", menu.goCreateLeagueDlg, n => game.leagueManager.CreateLeague(n));
+        Button("Back", menu.goCreateLeagueDlg, n => { });
+        Button("PlayMatch", menu.goLeagueDlg, n => game.PlayLeagueMatch(), game.leagueManager.goPlayMatchButton);
+        Button("Back", menu.goLeagueDlg, n => { });
         Button("Pause", game.goGameMenu, n => game.PauseButton());
         Button("Referee", game.goGameMenu, n => game.RefereeButton(), game.goRefereeButton);
         Button("Resume", menu.goGamePauseDlg, n => game.PauseResumeButton());

@@ -439,6 +439,10 @@ namespace UnityEngine
         public static float GetFloat(string key, float defaultValue = 0.0f) =>
             Prefs.TryGetValue(key, out string v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : defaultValue;
 
+        public static string GetString(string key, string defaultValue = "") => Prefs.TryGetValue(key, out string v) ? v : defaultValue;
+
+        public static void SetString(string key, string value) => Prefs[key] = value;
+
         public static void SetInt(string key, int value) => Prefs[key] = value.ToString(CultureInfo.InvariantCulture);
 
         public static void SetFloat(string key, float value) => Prefs[key] = value.ToString(CultureInfo.InvariantCulture);

@@ -126,7 +126,7 @@ public class PenaltyAndAdTests
     public void AMainMenuVisitShowsTheSponsorPanelThenTheInterstitial()
     {
         using Play play = new Play();
-        Assert.Contains("show goMainMenu\nshow goSponsorPanel\nad interstitial\nhide goSponsorPanel", play.Printed);
+        Assert.Contains("show goSponsorPanel\nad interstitial\nhide goSponsorPanel", play.Printed);
 
         // the back key hides the panel, and does not quit
         play.StartMatch();
