@@ -52,12 +52,19 @@ public sealed class Play : IDisposable
         return Run("click Play", "click Team 3", "wait 3.5");
     }
 
+    /// <summary>Puts the puck at x,z with a velocity, then runs that many seconds.</summary>
+    public void Throw(float x, float z, float vx, float vz, string seconds)
+    {
+        Rigidbody puck = game.puck.GetComponent<Rigidbody>();
+        puck.position = new Vector3(x, 0.0f, z);
+        puck.velocity = new Vector3(vx, 0.0f, vz);
+        Run("wait " + seconds);
+    }
+
     /// <summary>Sends the puck into a net: the away net (home scores) or the home net.</summary>
     public void Shoot(bool intoAwayNet)
     {
-        game.puck.transform.position = new Vector3(0.0f, 0.0f, intoAwayNet ? 24.5f : -24.5f);
-        game.puck.GetComponent<Rigidbody>().velocity = new Vector3(0.0f, 0.0f, intoAwayNet ? 15.0f : -15.0f);
-        Run("wait 0.3");
+        Throw(0.0f, intoAwayNet ? 24.5f : -24.5f, 0.0f, intoAwayNet ? 15.0f : -15.0f, "0.3");
     }
 
     public void Dispose()

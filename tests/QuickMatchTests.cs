@@ -64,18 +64,13 @@ public class QuickMatchTests
     {
         using Play play = new Play();
         play.StartMatch();
-        Rigidbody puck = play.game.puck.GetComponent<Rigidbody>();
 
         // up the rink into defence 1's zone: it skates toward the home net
-        puck.position = new Vector3(-6.0f, 0.0f, 2.0f);
-        puck.velocity = new Vector3(0.0f, 0.0f, 15.0f);
-        play.Run("wait 0.7");
+        play.Throw(-6.0f, 2.0f, 0.0f, 15.0f, "0.7");
         Assert.True(play.game.awayPlayers[0].velocity.z < 0.0f);
 
         // across into the goalie's zone from its right: it slides toward the puck
-        puck.position = new Vector3(7.5f, 0.0f, 24.0f);
-        puck.velocity = new Vector3(-15.0f, 0.0f, 0.0f);
-        play.Run("wait 0.4");
+        play.Throw(7.5f, 24.0f, -15.0f, 0.0f, "0.4");
         Assert.True(play.game.awayPlayers[3].velocity.x > 0.0f);
     }
 
@@ -106,19 +101,14 @@ public class QuickMatchTests
     {
         using Play play = new Play();
         play.StartMatch();
-        Rigidbody puck = play.game.puck.GetComponent<Rigidbody>();
 
-        puck.position = new Vector3(14.0f, 0.0f, 0.0f);
-        puck.velocity = new Vector3(15.0f, 0.0f, 0.0f);
-        play.Run("wait 0.3");
-        Assert.Equal(Vector3.zero, puck.position);
+        play.Throw(14.0f, 0.0f, 15.0f, 0.0f, "0.3");
+        Assert.Equal(Vector3.zero, play.game.puck.transform.position);
 
         play.Shoot(true);
         play.Run("wait 130");
         Assert.True(play.scene.menu.goVictoryDlg.activeSelf);
-        puck.position = new Vector3(14.0f, 0.0f, 0.0f);
-        puck.velocity = new Vector3(15.0f, 0.0f, 0.0f);
-        play.Run("wait 1");
+        play.Throw(14.0f, 0.0f, 15.0f, 0.0f, "1");
         Assert.Equal(GameLogic.GameState.GameEnd, play.game.state);
     }
 
