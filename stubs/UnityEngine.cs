@@ -217,11 +217,10 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = new Vector3(1.0f, 1.0f, 1.0f);
 
-        internal Vector3 min => transform.position + center - size * 0.5f;
-        internal Vector3 max => transform.position + center + size * 0.5f;
+        internal Vector3 min => transform.position - size * 0.5f;
+        internal Vector3 max => transform.position + size * 0.5f;
 
         internal bool Overlaps(BoxCollider other)
         {
@@ -365,9 +364,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random s_Random = new System.Random();
-
-        public static void InitState(int seed) => s_Random = new System.Random(seed);
+        private static readonly System.Random s_Random = new System.Random();
 
         public static float Range(float min, float max) => min + (float)s_Random.NextDouble() * (max - min);
 
