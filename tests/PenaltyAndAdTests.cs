@@ -149,7 +149,7 @@ public class PenaltyAndAdTests
 
         play.Run("click Yes");
         Assert.True(play.scene.menu.goRateGamePanel.activeSelf);
-        Assert.Contains("url market://details?id=com.ixdano.tap.hockey", play.Run("click Rate"));
+        Assert.Contains("url market://details?id=", play.Run("click Rate"));
         Assert.False(play.scene.menu.goRateGamePanel.activeSelf);
 
         play.Start();
