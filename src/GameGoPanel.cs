@@ -26,6 +26,12 @@ public class GameGoPanel : MonoBehaviour
     //-----------------------------------------------------------
     void Update()
     {
+        // The intro waits while the match is paused.
+        if(gameLogic.state == GameLogic.GameState.GamePause)
+        {
+            return;
+        }
+
         m_DispTimer += Time.deltaTime;
 
         if(m_DispTimer > timeToDisplay)

@@ -170,6 +170,7 @@ public class GameLogic : MonoBehaviour
     private bool                    m_AddMoreTimePending;
     private bool                    m_Puck_OnAwayGoalPending;
     private bool                    m_Puck_OnHomeGoalPending;
+    private GameState               m_PausedState;
 
     // Use this for initialization
     private void Start ()
@@ -273,6 +274,11 @@ public class GameLogic : MonoBehaviour
 
     public void SetGameState(GameState newstate)
     {
+        if(newstate == GameState.GamePause)
+        {
+            m_PausedState = state;
+        }
+
         state = newstate;
         switch(state)
         {
@@ -371,8 +377,13 @@ public class GameLogic : MonoBehaviour
                 break;
             case GameState.GamePauseResume:
                 // The state is set straight to GameOn without running the GameOn case, so the puck
-                // resumes where it was and is not started again.
+                // resumes where it was and is not started again. A pause in the intro or a goal
+                // delay goes back to it, so its end still moves play on.
                 state = GameState.GameOn;
+                if(m_PausedState == GameState.StartIntro || m_PausedState == GameState.Goal)
+                {
+                    state = m_PausedState;
+                }
                 CancelInvoke();
                 // Cheers start 2 to 5 s after play resumes, then repeat through PlayCheers.
                 Invoke("PlayCheers", UnityEngine.Random.Range(2.0f, 5.0f));
@@ -990,7 +1001,7 @@ public class GameLogic : MonoBehaviour
     //-----------------------------------------------------------
     private void HandleInputDown(Ray ray)
     {
-        bool r = Physics.Raycast(ray, out m_HitInfo, (int)playerTriggerMask);
+        bool r = Physics.Raycast(ray, out m_HitInfo, Mathf.Infinity, (int)playerTriggerMask);
         if (r)
         {
             for(int i = 0; i < homePlayers.Length; i++)
@@ -1286,6 +1297,7 @@ public class GameLogic : MonoBehaviour
             q.x = 0.0f;
             q.y = 0.0f;
             q.z = 0.0f;
+            q.w = 1.0f;
             homePlayers[penaltyPlayerIndex].transform.rotation = q;
         }
         else
@@ -1296,6 +1308,7 @@ public class GameLogic : MonoBehaviour
             q.x = 0.0f;
             q.y = 0.0f;
             q.z = 0.0f;
+            q.w = 1.0f;
             awayPlayers[penaltyPlayerIndex].transform.rotation = q;
         }
 
@@ -1499,6 +1512,7 @@ public class GameLogic : MonoBehaviour
             if(mco <= 0)
             {
                 mco = 20;
+                PlayerPrefs.SetInt("mco", mco);
                 m_MenuManager.OpenLikeGameDlg();
                 return;
             }

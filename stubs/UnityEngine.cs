@@ -95,6 +95,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float Deg2Rad = (float)Math.PI / 180.0f;
+        public const float Infinity = float.PositiveInfinity;
 
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
@@ -338,14 +339,14 @@ namespace UnityEngine
         // No collisions are simulated, so there is nothing to ignore.
         public static void IgnoreCollision(Collider a, Collider b) { }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, int layerMask)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = ~0)
         {
             hitInfo = new RaycastHit();
             float nearest = float.MaxValue;
 
             foreach(BoxCollider box in Engine.Active<BoxCollider>())
             {
-                if((layerMask & (1 << box.gameObject.layer)) != 0 && box.Intersect(ray, out float d) && d < nearest)
+                if((layerMask & (1 << box.gameObject.layer)) != 0 && box.Intersect(ray, out float d) && d <= maxDistance && d < nearest)
                 {
                     nearest = d;
                     hitInfo.point = ray.origin + ray.direction * d;

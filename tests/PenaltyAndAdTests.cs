@@ -46,6 +46,7 @@ public class PenaltyAndAdTests
 
         Assert.Contains("hide goPenalty" + side, play.Run("wait 19.5"));
         Assert.Equal(-1, Benched(players, home ? game.trPenaltyHomePos : game.trPenaltyAwayPos));
+        Assert.Equal(1.0f, players[benched].transform.rotation.w);
     }
 
     [Fact]

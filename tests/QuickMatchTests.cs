@@ -57,6 +57,10 @@ public class QuickMatchTests
         play.Run("tap 525 240");
         Assert.Equal(play.game.goalieVelocity, play.game.homePlayers[3].velocity.x);
         Assert.Equal(0.0f, play.game.homePlayers[3].velocity.z);
+
+        // only home players take taps, even with an away skater over defence 2 at pixel (720, 540)
+        play.game.awayPlayers[0].position = play.game.homePlayers[1].position;
+        Assert.Contains("sound acSkate", play.Run("tap 720 530"));
     }
 
     [Fact]
@@ -153,6 +157,22 @@ public class QuickMatchTests
         play.Run("key Escape");
         Assert.False(play.scene.menu.goGamePauseDlg.activeSelf);
         Assert.Equal(GameLogic.GameState.GameOn, play.game.state);
+
+        // a pause in a goal delay goes back to it, and play restarts when it ends
+        play.Shoot(true);
+        play.Run("click Pause", "wait 6", "click Resume");
+        Assert.Equal(GameLogic.GameState.Goal, play.game.state);
+        play.Run("wait 5");
+        Assert.Equal(GameLogic.GameState.GameOn, play.game.state);
+    }
+
+    [Fact]
+    public void APauseInTheIntroStartsThePuckWhenTheIntroEnds()
+    {
+        using Play play = new Play();
+        play.Run("click Play", "click Team 3", "wait 1", "click Pause", "wait 4", "click Resume");
+        Assert.Equal(GameLogic.GameState.StartIntro, play.game.state);
+        Assert.Contains("hide gameGoPanel\nshow puck", play.Run("wait 2.5"));
     }
 
     [Fact]
