@@ -339,7 +339,7 @@ namespace UnityEngine
         // No collisions are simulated, so there is nothing to ignore.
         public static void IgnoreCollision(Collider a, Collider b) { }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = ~0)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask = ~0)
         {
             hitInfo = new RaycastHit();
             float nearest = float.MaxValue;
