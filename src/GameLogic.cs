@@ -1001,8 +1001,7 @@ public class GameLogic : MonoBehaviour
     //-----------------------------------------------------------
     private void HandleInputDown(Ray ray)
     {
-        bool r = Physics.Raycast(ray, out m_HitInfo, Mathf.Infinity, (int)playerTriggerMask);
-        if (r)
+        if(Physics.Raycast(ray, out m_HitInfo, Mathf.Infinity, playerTriggerMask))
         {
             for(int i = 0; i < homePlayers.Length; i++)
             {
