@@ -264,12 +264,10 @@ public class GameLogic : MonoBehaviour
 
     private void UpdateGameTime()
     {
-        // "seconds" holds whole minutes and "fractions" the leftover seconds; for example 125.7
-        // gives 2 and 5, shown as "02:05".
-        int seconds = (int)(gameTimer / 60.0f);
-        int fractions = (int)(gameTimer) - seconds * 60;
+        int minutes = (int)(gameTimer / 60.0f);
+        int seconds = (int)gameTimer - minutes * 60;
 
-        txtGameTime.text = seconds.ToString("D2") + ":" + fractions.ToString("D2");
+        txtGameTime.text = minutes.ToString("D2") + ":" + seconds.ToString("D2");
     }
 
     public void SetGameState(GameState newstate)
