@@ -1290,23 +1290,13 @@ public class GameLogic : MonoBehaviour
         {
             goPenaltyHomeParticle.SetActive(true);
             homePlayers[penaltyPlayerIndex].transform.position = homeStartPos[penaltyPlayerIndex];
-            Quaternion q = new Quaternion();
-            q.x = 0.0f;
-            q.y = 0.0f;
-            q.z = 0.0f;
-            q.w = 1.0f;
-            homePlayers[penaltyPlayerIndex].transform.rotation = q;
+            homePlayers[penaltyPlayerIndex].transform.rotation = Quaternion.identity;
         }
         else
         {
             goPenaltyAwayParticle.SetActive(true);
             awayPlayers[penaltyPlayerIndex].transform.position = awayStartPos[penaltyPlayerIndex];
-            Quaternion q = new Quaternion();
-            q.x = 0.0f;
-            q.y = 0.0f;
-            q.z = 0.0f;
-            q.w = 1.0f;
-            awayPlayers[penaltyPlayerIndex].transform.rotation = q;
+            awayPlayers[penaltyPlayerIndex].transform.rotation = Quaternion.identity;
         }
 
         penaltyHomeTeam = false;

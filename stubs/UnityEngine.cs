@@ -49,6 +49,8 @@ namespace UnityEngine
     public struct Quaternion
     {
         public float x, y, z, w;
+
+        public static Quaternion identity => new Quaternion { w = 1.0f };
     }
 
     public struct LayerMask
