@@ -1362,10 +1362,8 @@ public class GameLogic : MonoBehaviour
         gameGoPanel.txtHomeTeam.text = leagueManager.GetTeamName(m_HomeTeamId, false);
         gameGoPanel.txtAwayTeam.text = leagueManager.GetTeamName(m_AwayTeamId, false);
 
-        {
-            gameGoPanel.txtLeague.gameObject.SetActive(false);
-            gameGoPanel.txtRound.text = "QUICK MATCH";
-        }
+        gameGoPanel.txtLeague.gameObject.SetActive(false);
+        gameGoPanel.txtRound.text = "QUICK MATCH";
 
         m_ScoreBoard.SetTeamNames(gameGoPanel.txtHomeTeam.text, gameGoPanel.txtAwayTeam.text);
         SetGameState(GameState.StartGame);
