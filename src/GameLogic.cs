@@ -164,7 +164,7 @@ public class GameLogic : MonoBehaviour
 
     private int                     m_prevPenaltyTime;
 
-    private bool                    m_AdManager_OnInterstitialStatusChanged;
+    private bool                    m_AdManager_OnInterstitialStatusChangedPending;
 
     private bool                    m_Puck_OnPuckOverRinkPending;
     private bool                    m_AddMoreTimePending;
@@ -554,7 +554,7 @@ public class GameLogic : MonoBehaviour
     /// </summary>
     void AdManager_OnInterstitialStatusChanged (int obj)
     {
-        m_AdManager_OnInterstitialStatusChanged = true;
+        m_AdManager_OnInterstitialStatusChangedPending = true;
     }
 
     void Puck_OnPuckOverRink ()
@@ -715,9 +715,9 @@ public class GameLogic : MonoBehaviour
     void Update()
     {
         // The sponsor panel is closed once the interstitial reports a status change.
-        if (m_AdManager_OnInterstitialStatusChanged)
+        if (m_AdManager_OnInterstitialStatusChangedPending)
         {
-            m_AdManager_OnInterstitialStatusChanged = false;
+            m_AdManager_OnInterstitialStatusChangedPending = false;
 
             if(goSponsorPanel.activeSelf)
             {
